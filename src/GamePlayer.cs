@@ -544,8 +544,8 @@ namespace MyCode
             // While in a car, packets that also say in-car leave all flags unchanged.
             if (!InCar || !Tool.GetBit(stats, 6))
             {
-                // Bits read here are 0 to 6 from the low end, while PStatsCol.Getbyte writes from
-                // 0x80 down.
+                // Bits 0 to 6 are read from the top, in the order PStatsCol.Getbyte writes them
+                // (0x80 down).
                 StatsCol.spawn = Tool.GetBit(stats, 0);
                 IsCon = Tool.GetBit(stats, 1);
                 if (IsCon == false && Gid == NetNew.gid)
