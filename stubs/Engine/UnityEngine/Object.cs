@@ -39,6 +39,8 @@ namespace UnityEngine
             if (!EngineLoop.pendingDestroy.Contains(obj)) EngineLoop.pendingDestroy.Add(obj);
         }
         public static void DontDestroyOnLoad(Object target) { }
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            GameObject.world.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 
         internal static void DestroyNow(Object obj)
         {
@@ -155,7 +157,14 @@ namespace UnityEngine
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag) => world.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-        public static GameObject Find(string name) => world.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        /// <summary>By name, or by a path of names ending at the object ("Parent/Child").</summary>
+        public static GameObject Find(string name) => world.FirstOrDefault(g => g.activeInHierarchy && PathEndsWith(g.transform, name));
+        static bool PathEndsWith(Transform t, string path)
+        {
+            int cut = path.LastIndexOf('/');
+            if (t.name != path.Substring(cut + 1)) return false;
+            return cut < 0 || (t.parent != null && PathEndsWith(t.parent, path.Substring(0, cut)));
+        }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
