@@ -299,6 +299,9 @@ namespace MyCode
         {
             if (CStatus == CStatusenum.connected)
             {
+                // ManagerGame calls this from OnApplicationQuit and again from OnDestroy; the
+                // second call must not send on the closed socket.
+                CStatus = CStatusenum.stop;
                 DisLink();
                 udpClient.Close();
                 RecThread.Abort();

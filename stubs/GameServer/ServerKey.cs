@@ -1,0 +1,35 @@
+// Stand-in for the game server: the private half of the RSA key pair whose public half is in
+// src/Rsa.cs. Made for this stand-in; it guards nothing real.
+namespace GameServer
+{
+    static class ServerKey
+    {
+        public const string Pem = @"-----BEGIN RSA PRIVATE KEY-----
+MIIEowIBAAKCAQEA3QGuBtmv8fbFEKCq4bvNyaJoAiE+BTU1wUTK5OEmUg8in+cv
+L6Dim8Yj8BUPGa7cm12iyr+rL1rnPszGCCAqCkdE6GLljcGQkvjIUy6Yez3RCZQK
+Wxp0XEjwPfd+7J9pZ9F5OfjfKEuJ5ILI80fRAG69s8bK/BrrOZaXz+AoYcwEwmwu
+xAYyasXRXBrIku3h5BfoOVpGtepyEnxivLHcs0xMl3W29G0bRaccW1/Jl9a35+fh
+lrckSMWUay27kZss5BI0EPIDOGkw3ME5StH1m+3SqM/9INqMtVvI3XT3oxXXx6Kb
+7eM/YdufWKUVbHs3fAZIp8YBm/iYpUCrZcUTgQIDAQABAoIBAA6aD89wDonkDf0d
+QG0NpXkO++Q4IgriCx0r2GPq5EdDrLv34Ew7Sv2Tx8gS/B5sSTMSqrDOnRbR4Llr
+eiILTfvD3a+k6RnGkjDDsyibyYNLAEaru0ttogZ+4zCU65PirGopkuLbqJLW+tNY
+OMKqGgr3Rh1cowipFqWFZ55aZxCe9LgCe7ND/vvYjnOExoZ2g/ijwr9s1rBh4vwf
+F6ZfJOMJQSdhFpJ50dzaMe8waq+b5UwQFgiOIwlnfGZRzfWeV/uRU8OhwHWXHvv/
+Rq7kmxaqAF+03QkC3disK87uzQRd7xSAwLbQpsBhNVbuTd9QLan0wY4rod/S0DEJ
+f5J06ckCgYEA9J4lOVTv9G6K4NOKt5Iu7jzzBPOnkB+nanJ2NHZUO2vZ5eQ89NPB
+I4jO5IKz8sDMUl2axRmWo2ZwHioRexkM0ulu9EhEzCE/X0DH2sWl7VnozTJVkN4O
+c8iOxBb+62Gafi2KxrUEunfGxpb4fHxD7K5vHMVzcCUJAn/bLJmnsdMCgYEA50pH
+6/08LxiElqm3jr3+irOTXVlZ55YcC+GlO8lVg9NSdr5wzykLQMXyL3zGNxb6BnlP
+eHIAe7VeslWN/KHsf3fIEBMUytEv7vxySx45Ck+r6/BvBw0Abdod/OfjbWJMM/lo
+has/3DyAHICpHu6tAZoCzZaTXR1EAy04DaPDvNsCgYEA7DsVg6ptGMbwQ3LHUcRQ
+oi4mGrAbL+oByaDEWqGzcrcS9RpXa7Bboq9p7e/zTAm4yAoxfwrZGO/Ccr75psFo
+Sv638h0go2mwQ5LR7opVVUQwuIlVbNOlbVdP2DrE8BeQFS5yCLej21f0lLATRFTV
+W+qQz143vyNk8g77YLT655UCgYArV28c2OqDRMvr08fy9sWRRk9yKcFANY/x5gnp
+pzPgLSSB3fQTzfQu4ikdHvuh7StTNT5gKrTOedFSB9hApDNGO7MA2CKIUyTxWtss
+GnDD7uQfpYGYx6Xx7/K4ptemcsom3zDoA4xHAAtdy/plMoK3Dx5BWlspEsfg9INR
+gwO2CwKBgDMasfq+d+dcPFI+3mVTJZ/9iOT7aRI9fZbJaLNBUcjPjYP8Q93cEzqQ
+DnTOnfeavaiqHBOai0ZDhtbGMEbe9Cp7K7HepG7KpDvSsclM90Vf+ftflpF+zQeG
+q/lAx+pUNdjKZxEEsL5IvZlflfKNFTEhL1DaMYSOYNzZ9/1q0lKE
+-----END RSA PRIVATE KEY-----";
+    }
+}
