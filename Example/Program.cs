@@ -27,6 +27,8 @@ namespace Example
             }) { IsBackground = true }.Start();
 
             Scene.Build();
+            // The last screen a person saw, as the program quits.
+            Application.quitting += Show;
             while (EngineLoop.Frame())
             {
                 if (waitFrames > 0) { waitFrames--; continue; }

@@ -68,6 +68,7 @@ namespace UnityEngine
         /// <summary>Unity's exit: OnApplicationQuit on every behaviour, then every object is destroyed.</summary>
         static void Shutdown()
         {
+            Application.RaiseQuitting();
             foreach (var mb in Live().ToArray()) Messages.Call(mb, "OnApplicationQuit");
             foreach (var go in GameObject.world.Where(g => g.transform.parent == null).ToArray()) Object.Destroy(go);
             DestroyPending();
@@ -112,8 +113,9 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
+        public static event Action quitting;
+        internal static void RaiseQuitting() => quitting?.Invoke();
         public static int targetFrameRate = -1;
-        public static bool isPlaying => !Time.quit;
         /// <summary>Only asks: the loop ends after the current frame.</summary>
         public static void Quit() => EngineLoop.quitRequested = true;
 
