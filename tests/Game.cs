@@ -61,12 +61,14 @@ public static class Game
     {
         float end = Time.realtimeSinceStartup + seconds;
         while (!done())
-            if (Time.realtimeSinceStartup > end || !EngineLoop.Frame()) return false;
+            if (Time.realtimeSinceStartup > end || !EngineLoop.Frame()) return done();
         return true;
     }
 
     public static void Frames(int n) => EngineLoop.Frames(n);
     public static void Click(string obj, string method) => Example.Program.Handle("click " + obj + " " + method);
+    public static void Input(string line) => Example.Program.Handle(line);
+    public static void Send(string line) => ServerStub.Command(line);
     public static string Board => Example.Scene.Board.broad.text ?? "";
 
     /// <summary>What the server received of a kind after login (sub -1 for kinds without one).</summary>
