@@ -558,6 +558,11 @@ namespace MyCode
 
                     }
                 }
+                catch (ThreadAbortException)
+                {
+                    // OnQuit aborts this thread while it waits in Receive; that is the quit, not
+                    // an error to show.
+                }
                 catch (Exception err)
                 {
                     Debug.LogError("ReciveThread:" + err);

@@ -47,7 +47,7 @@ public class BoardTests
     });
 
     [Fact]
-    public void ThreeEscapesQuitSendingTheDisconnectAndTheProcessEnds()
+    public async System.Threading.Tasks.Task ThreeEscapesQuitSendingTheDisconnectAndTheProcessEnds()
     {
         var log = new StringWriter();
         using (var server = new GameServer.Server(IPAddress.Loopback, null, log))
@@ -64,7 +64,7 @@ public class BoardTests
                 game.StandardInput.WriteLine(line);
             game.StandardInput.Flush();
             Assert.True(game.WaitForExit(30000));
-            string text = output.Result;
+            string text = await output;
             int first = text.IndexOf("press 1 times"), second = text.IndexOf("press 1 times", first + 1);
             Assert.True(first > 0 && second > first, text);
             Assert.Contains("press 2 times to quit!(再按2下退出)", text);
