@@ -24,6 +24,7 @@ public class SCC_Drivetrain : MonoBehaviour
         speed += (inputGas - inputBrake) * acceleration * dt;
         if (inputHandbrake > 0 || (inputGas == 0 && inputBrake == 0)) speed *= 1 - Mathf.Clamp01((inputHandbrake * 4 + 0.5f) * dt);
         speed = Mathf.Clamp(speed, -maxSpeed / 2, maxSpeed);
+        if (inputGas == 0 && Mathf.Abs(speed) < 0.1f) speed = 0;
         transform.eulerAngles += new Vector3(0, inputSteering * turnRate * dt * Mathf.Clamp(speed / 5, -1, 1), 0);
         body.velocity = transform.forward * speed + Vector3.up * body.velocity.y;
     }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public bool isKinematic, useGravity = true, detectCollisions = true;
         public RigidbodyInterpolation interpolation;
         [NonSerialized] bool moved;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
         public void MovePosition(Vector3 p)
         {
             if (p != transform.position) moved = true;
@@ -105,7 +104,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => parameters[name] = value;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) ? (float)v : 0;
         public void PlayInFixedTime(string stateName, int layer, float fixedTime) => layers[layer] = (stateName, Time.time - fixedTime);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) =>
             layers.TryGetValue(layer, out var s) ? new AnimatorStateInfo { name = s.state, normalizedTime = (Time.time - s.start) / clipLength } : default;
@@ -131,7 +129,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1;
         public void Play() => Console.WriteLine("[audio] " + name + " plays " + clip?.name);
         public void PlayOneShot(AudioClip oneShot) => Console.WriteLine("[audio] " + name + " plays " + oneShot?.name);
     }
@@ -160,11 +157,8 @@ namespace UnityEngine
     public sealed class Ping
     {
         public int time = -1;
-        public readonly string ip;
-        public bool isDone => time >= 0;
         public Ping(string address)
         {
-            ip = address;
             try
             {
                 var ping = new System.Net.NetworkInformation.Ping();

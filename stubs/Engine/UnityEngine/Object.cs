@@ -182,12 +182,10 @@ namespace UnityEngine
         public GameObject gameObject { get => go; internal set => go = value; }
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -203,13 +201,11 @@ namespace UnityEngine
                 if (value && this is MonoBehaviour mb && mb.awoken && go.activeInHierarchy) Messages.Call(mb, "OnEnable");
             }
         }
-        public bool isActiveAndEnabled => enabled && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool awoken, started;
-        public static void print(object message) => Debug.Log(message);
     }
 
     /// <summary>Awake/OnEnable as Unity calls them when an object becomes active.</summary>

@@ -87,7 +87,6 @@ namespace UnityEngine
         /// <summary>Follows real time; inside FixedUpdate it is the fixed step's time, as in Unity.</summary>
         public static float time => inFixed ? fixedTime : frameTime;
         public static float deltaTime { get; private set; }
-        public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
         internal static void BeginFrame()
@@ -103,7 +102,6 @@ namespace UnityEngine
             lastFrame = now;
             frameTime = (float)now;
             if (frameTime - fixedTime > maximumDeltaTime) fixedTime = frameTime - maximumDeltaTime;
-            frameCount++;
         }
     }
 
@@ -175,8 +173,7 @@ namespace UnityEngine
     {
         public static int sleepTimeout;
         public static int width = 1280, height = 720;
-        public static bool fullScreen;
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
 
     public static class SystemInfo

@@ -70,8 +70,5 @@ namespace UnityEngine
         }
     }
 
-    public class RectTransform : Transform
-    {
-        public Vector2 sizeDelta;
-    }
+    public class RectTransform : Transform { }
 }
