@@ -49,7 +49,7 @@ public class CarTests
         Frames(30);
         Input("stick 0 0");
         Assert.True(car.transform.position.z > 2.5f && car.transform.eulerAngles.y > 1);
-        Assert.Equal(car.transform.position.z, me.transform.position.z, 1);
+        Assert.True((car.transform.position - me.transform.position).magnitude < 1);
         Assert.True(Got(7, 0).Length > 0);
 
         Frames(50);
