@@ -26,7 +26,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (!(original is GameObject) && !(original is Component)) return (T)Cloner.CloneAsset(original);
             var source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var map = Cloner.Clone(source, parent);
             return (T)map[original];
@@ -86,7 +85,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
         public Transform transform { get; internal set; }
-        public GameObject gameObject => this;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, !Resources.building)
@@ -273,8 +271,6 @@ namespace UnityEngine
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component from) CopyFields(from, pair.Value, map);
             copy.transform.SetParentRaw(parent);
-            copy.transform.localPosition = source.transform.localPosition;
-            copy.transform.localRotation = source.transform.localRotation;
             if (copy.activeInHierarchy) Lifecycle.Activate(copy);
             return map;
         }
@@ -293,14 +289,6 @@ namespace UnityEngine
             foreach (var child in source.transform.children)
                 CloneTree(child.gameObject, map).transform.SetParentRaw(copy.transform);
             if (!source.activeSelf) copy.SetActive(false);
-            return copy;
-        }
-
-        internal static Object CloneAsset(Object original)
-        {
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            CopyFields(original, copy, new Dictionary<Object, Object>());
-            copy.name = original.name + "(Clone)";
             return copy;
         }
 
