@@ -82,12 +82,6 @@ namespace UnityEngine
                 asset.name = (string)token;
                 return asset;
             }
-            if (type.IsArray && token is JArray items)
-            {
-                var arr = Array.CreateInstance(type.GetElementType(), items.Count);
-                for (int i = 0; i < items.Count; i++) arr.SetValue(Convert(items[i], type.GetElementType(), root), i);
-                return arr;
-            }
             return token.ToObject(type, json);
         }
 
