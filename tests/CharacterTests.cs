@@ -105,8 +105,10 @@ public class CharacterTests
         Assert.False(me.Hold);
 
         Input("press JumpButton");
-        Frames(5);
-        Assert.True(me.OnAir && me.transform.position.y > 0.1f);
+        // GamePlayer looks for the ground only after a vertical move within a frame, so OnAir
+        // follows on a frame with two physics steps.
+        Assert.True(Until(() => me.OnAir, 1));
+        Assert.True(me.transform.position.y > 0.1f);
         Input("unpress JumpButton");
         Assert.True(Until(() => !me.OnAir, 3));
 
