@@ -60,8 +60,8 @@ namespace GameServer
         public static void Main(string[] args)
         {
             Console.OutputEncoding = Encoding.UTF8;
-            var address = IPAddress.Parse(args.FirstOrDefault(a => !a.StartsWith("--")) ?? "127.0.0.1");
             int r = Array.IndexOf(args, "--redirect");
+            var address = IPAddress.Parse(args.Where((a, i) => !a.StartsWith("--") && (r < 0 || i != r + 1)).FirstOrDefault() ?? "127.0.0.1");
             using (var server = new Server(address, r >= 0 ? args[r + 1] : null))
             {
                 string line;
