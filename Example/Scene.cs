@@ -78,8 +78,9 @@ namespace Example
             money.redeceColor = Color.red;
 
             var stage = Make<StageManager>("Stage");
+            // Three dancers, two places to dance.
             stage.loclStckPos = new Transform[2];
-            for (uint i = 0; i < 2; i++)
+            for (uint i = 0; i < 3; i++)
             {
                 var dancer = Make<Dancer>("Dancer" + i, stage.transform);
                 dancer.DancerID = i;
@@ -89,6 +90,7 @@ namespace Example
                 var zone = trigger.gameObject.AddComponent<CapsuleCollider>();
                 zone.isTrigger = true;
                 zone.radius = 1.5f;
+                if (i == 2) continue;
                 stage.loclStckPos[i] = Make<Transform>("Slot" + i, stage.transform);
                 stage.loclStckPos[i].position = At(4 * i, 12);
             }

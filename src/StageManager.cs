@@ -132,7 +132,7 @@ namespace MyCode {
         }
         public static void PutDancerInStack(uint restackid, uint newdancerid, uint animid, float animtime) {
             if (restackid >= 0 && restackid < only.loclStckPos.Length) {
-                if (newdancerid >= 0 && newdancerid < only.LocalStageDancers.Length) {
+                if (newdancerid >= 0 && newdancerid < only.AllDancer.Count) {
                     //原来区域有舞者
                     Dancer lastdancer = only.LocalStageDancers[restackid];
                     Transform setpos = only.loclStckPos[restackid];
@@ -159,7 +159,7 @@ namespace MyCode {
                         Debug.LogError($"can't find remote dancerid:{newdancerid}");
                 }
                 else
-                    Debug.LogError($"dancer not correspond:re{newdancerid}|localdancerid{only.LocalStageDancers.Length}");
+                    Debug.LogError($"dancer not correspond:re{newdancerid}|localdancerid{only.AllDancer.Count}");
             }
             else
                 Debug.LogError($"stack not correspond:re{restackid}|locallengeh{only.LocalStageDancers.Length}");

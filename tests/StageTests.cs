@@ -39,5 +39,10 @@ public class StageTests
         Assert.Equal(trigger, dancer.transform.position);
         Assert.False(ManagerGame.only.RudioStream.isPlaying);
         Assert.True(stage.GetComponentsInChildren<choosetriger>()[1].CanTriger);
+
+        // More dancers than places: dancer 2 dances in place 1.
+        Send("6 2 {\"url\":\"off\",\"stacks\":{\"1\":{\"dancerid\":2,\"animid\":1,\"animfixtime\":0}}}");
+        Assert.True(Until(() => stage.AllDancer[2].isdancing));
+        Assert.Equal(stage.loclStckPos[1].position, stage.AllDancer[2].transform.position);
     });
 }
