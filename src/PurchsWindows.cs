@@ -107,7 +107,7 @@ namespace MyCode
 			{
 				Advertisement.Show(options);
 			}
-			else
+			else if (currentSelect > 0)
 			{
 				Purch(purchMonyInfo);
 			}

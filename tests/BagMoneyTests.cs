@@ -79,6 +79,12 @@ public class BagMoneyTests
         Assert.True(Until(() => Got(4).Length == 1));
         Assert.Contains("\"pdtID\":\"0\"", Got(4).Single().text);
 
+        ResqManager.only.PurchMoneyList.Clear();
+        Click("PurchMoneyWindows(Clone)", "OnSelect");
+        Frames(3);
+        Assert.Contains("Error:PurchMoneyList null", Board);
+        Assert.DoesNotContain("NullReference", Board);
+
         Click("PurchMoneyWindows(Clone)", "OnClost");
         Frames(1);
         Assert.True(window == null);
