@@ -35,6 +35,7 @@ namespace MyCode
 		public static ManagerGame only;
 		//手机注册预制物体
 		public static GameObject register;	
+		static float disconnectQuitTime;
 		//**********************************
 		void Awake()
 		{
@@ -136,6 +137,7 @@ namespace MyCode
 		{
 			NetNew.Update();
 			NetReciveLogic();			
+			if (disconnectQuitTime > 0 && Time.time > disconnectQuitTime) Application.Quit();
 		}
 		private void OnDestroy()
 		{			
@@ -225,8 +227,8 @@ namespace MyCode
 					case (byte)RpcSendBase.RpcType.Disconnect:
 						TextBroadManager.only.ShowMessage("Recive disconnect order.");
 						TextBroadManager.only.ShowMessage(System.Text.Encoding.UTF8.GetString((byte[])sr.rpcobject));
-						Thread.Sleep(5000);
-						Application.Quit();
+						// Frames go on, so the reason shows, and Update quits five seconds later.
+						disconnectQuitTime = Time.time + 5;
 						break;
 					case (byte)RpcSendBase.RpcType.MessageBroad:
 						string recivestr = (string)sr.rpcobject;

@@ -41,8 +41,11 @@ public class BoardTests
     {
         Spawned();
         Send("3 server maintenance");
+        Assert.True(Until(() => Board.EndsWith("Recive disconnect order.\nserver maintenance")));
+        // Frames go on while the reason shows; the quit comes five seconds later.
+        Frames(2);
+        Assert.False(EngineLoop.Quitting);
         Assert.True(Until(() => EngineLoop.Quitting, 15));
-        Assert.EndsWith("Recive disconnect order.\nserver maintenance", Board);
         Assert.False(EngineLoop.Frame());
     });
 
