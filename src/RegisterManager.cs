@@ -44,6 +44,8 @@ namespace MyCode
                     break;
 
                 case SystemLanguage.Chinese:
+                case SystemLanguage.ChineseSimplified:
+                case SystemLanguage.ChineseTraditional:
                     LocalizationManager.Language = "Chinese";
                     break;
 

@@ -52,9 +52,10 @@ public class CharacterTests
         Assert.Same(me.transform, FreeLookCam.only.Target);
         Assert.True(UIManager.only.MoveJoyStick.gameObject.activeSelf && UIManager.only.JumpButton.gameObject.activeSelf);
 
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("zh-CN");
         Input("type /changeskin");
         Frames(1);
-        Assert.True(ManagerGame.register != null);
+        Assert.Equal("选择", ManagerGame.register.GetComponent<RegisterManager>().Select.text);
     });
 
     [Fact]

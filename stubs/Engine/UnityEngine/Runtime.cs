@@ -105,7 +105,7 @@ namespace UnityEngine
         }
     }
 
-    public enum SystemLanguage { Chinese, English, German, Russian, Unknown }
+    public enum SystemLanguage { Chinese, ChineseSimplified, ChineseTraditional, English, German, Russian, Unknown }
 
     public static class Application
     {
@@ -117,14 +117,14 @@ namespace UnityEngine
         /// <summary>Only asks: the loop ends after the current frame.</summary>
         public static void Quit() => EngineLoop.quitRequested = true;
 
-        /// <summary>From the process's culture.</summary>
+        /// <summary>From the process's culture; Chinese comes as its script, as on phones.</summary>
         public static SystemLanguage systemLanguage
         {
             get
             {
                 switch (CultureInfo.CurrentCulture.TwoLetterISOLanguageName)
                 {
-                    case "zh": return SystemLanguage.Chinese;
+                    case "zh": return CultureInfo.CurrentCulture.Name == "zh-TW" || CultureInfo.CurrentCulture.Name.Contains("Hant") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
                     case "de": return SystemLanguage.German;
                     case "ru": return SystemLanguage.Russian;
                     case "en": return SystemLanguage.English;
