@@ -116,9 +116,10 @@ namespace MyCode
                 if (value)
                 {
                     // Reuses an existing PlayerController3 before adding one, so repeated true
-                    // writes never stack controllers.
+                    // writes never stack controllers, and enables it again.
                     if (playerController == null) playerController = gameObject.GetComponent<PlayerController3>();
                     if (playerController == null) playerController = gameObject.AddComponent<PlayerController3>();
+                    playerController.enabled = true;
                 }
                 else
                 {
@@ -584,7 +585,7 @@ namespace MyCode
             if (Hold)
             {
                 // Bit 7 marks an instant apply: both ends get the same value, so no easing.
-                if (Tool.GetBit(stats.Stats, 7)) 
+                if (Tool.GetBit(stats.Stats, 7) || blockLengthTime == 0) 
                 {
                     // Delta is projected on the body axes to get forward and side amounts for the
                     // blend tree.
@@ -593,15 +594,15 @@ namespace MyCode
                 }
                 else
                 {
-                    // Dividing by blockLengthTime gives speed; blockLengthTime 0 yields infinity
-                    // or NaN here.
+                    // Dividing by blockLengthTime gives speed; a zero-length block takes the
+                    // instant branch above.
                     endmovevh.y = 20 * Vector3.Dot(transform.forward, endinfo.pos - startinfo.pos) / blockLengthTime / inputmovespeed;
                     endmovevh.x = 20 * Vector3.Dot(transform.right, endinfo.pos - startinfo.pos) / blockLengthTime / inputmovespeed;
                 }
             }
             else
             {
-                if (Tool.GetBit(stats.Stats, 7))
+                if (Tool.GetBit(stats.Stats, 7) || blockLengthTime == 0)
                 {
                     endmovevh.y = startmovevh.y = 0;
                     return;

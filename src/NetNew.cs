@@ -183,7 +183,8 @@ namespace MyCode
         public static void Update()
         {
 
-            if (CStatus == CStatusenum.connected) return;
+            // A stopped handshake or a quit tries no more logins.
+            if (CStatus == CStatusenum.connected || CStatus == CStatusenum.stop) return;
             
 
             if (Time.time - startNetTime > FindIPTimeOut)
@@ -303,10 +304,11 @@ namespace MyCode
                 // second call must not send on the closed socket.
                 CStatus = CStatusenum.stop;
                 DisLink();
-                udpClient.Close();
-                RecThread.Abort();
-                Sdhread.Abort();
             }
+            // Also while still connecting, so no socket or thread outlives the quit.
+            RecThread.Abort();
+            Sdhread.Abort();
+            udpClient.Close();
         }
         /// <summary>
         /// Runs for the life of the app. Each exception is logged and followed by a 500 ms pause so
@@ -624,22 +626,34 @@ namespace MyCode
         {
             while (true)
             {
-                SysRpc rpcitem = SendBuff.Take();
-
-                byte[] send;
-                if (rpcitem.xieyi == 2)
+                try
                 {
-                    var _temp = (PlayerUpdate)rpcitem.rpcobject;
-                    send = Tool.WarpKind(rpcitem.subxieyi, Utf8Json.JsonSerializer.Serialize<PlayerUpdate>(_temp));
-                }
-                else if (rpcitem.xieyi == 7)
-                {
-                    var item = (CarUpdate)rpcitem.rpcobject;
-                    send = Tool.WarpKind(rpcitem.subxieyi, Utf8Json.JsonSerializer.Serialize<CarUpdate>(item));
-                }
-                else send = Tool.WarpKind(rpcitem.xieyi, Utf8Json.JsonSerializer.Serialize<object>(rpcitem.rpcobject));
+                    SysRpc rpcitem = SendBuff.Take();
 
-                SendData(rpcitem.xieyi, send);
+                    byte[] send;
+                    if (rpcitem.xieyi == 2)
+                    {
+                        var _temp = (PlayerUpdate)rpcitem.rpcobject;
+                        send = Tool.WarpKind(rpcitem.subxieyi, Utf8Json.JsonSerializer.Serialize<PlayerUpdate>(_temp));
+                    }
+                    else if (rpcitem.xieyi == 7)
+                    {
+                        var item = (CarUpdate)rpcitem.rpcobject;
+                        send = Tool.WarpKind(rpcitem.subxieyi, Utf8Json.JsonSerializer.Serialize<CarUpdate>(item));
+                    }
+                    else send = Tool.WarpKind(rpcitem.xieyi, Utf8Json.JsonSerializer.Serialize<object>(rpcitem.rpcobject));
+
+                    SendData(rpcitem.xieyi, send);
+                }
+                catch (ThreadAbortException)
+                {
+                    // OnQuit aborts this thread while it waits in Take.
+                }
+                catch (Exception err)
+                {
+                    // One failed item is logged; the items after it are still sent.
+                    Debug.LogError("SendThread:" + err);
+                }
             }
         }
         /// <summary>

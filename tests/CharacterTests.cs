@@ -80,7 +80,13 @@ public class CharacterTests
         Send("2 0 {\"PlayerId\":7,\"SkinID\":2,\"MatID\":1,\"WeaponID\":2,\"Stats\":144,\"pos\":{\"x\":2,\"y\":0,\"z\":60},\"Timetag\":3}");
         Assert.True(Until(() => !head.text.enabled));
 
-        Send("2 0 {\"PlayerId\":7,\"Stats\":0,\"Timetag\":4}");
+        // A reload change makes a zero-length block; the blend values stay numbers.
+        Send("2 0 {\"PlayerId\":7,\"SkinID\":2,\"MatID\":1,\"WeaponID\":2,\"Stats\":152,\"pos\":{\"x\":2,\"y\":0,\"z\":61},\"Timetag\":4}");
+        Assert.True(Until(() => other.Reload));
+        Frames(2);
+        Assert.True(Mathf.Abs(other.AnimPlay.MoveV) < 100 && Mathf.Abs(other.AnimPlay.MoveH) < 100);
+
+        Send("2 0 {\"PlayerId\":7,\"Stats\":0,\"Timetag\":5}");
         Assert.True(Until(() => !ManagerGame.PlayerList.ContainsKey(7)));
         Frames(1);
         Assert.True(other == null && head == null);
@@ -89,7 +95,12 @@ public class CharacterTests
     [Fact]
     public void LocalPlayerWalksAimsJumpsAndSleepsWhenStill() => Run(() =>
     {
+        // An item queued before the handshake ends cannot be sent; the moves after it still go.
+        NetNew.SendBuff.Add(new SysRpc(false, 2, 0, new PlayerUpdate()));
         var me = Spawned();
+        me.IsCon = false;
+        me.IsCon = true;
+        Assert.True(me.GetComponent<PlayerController3>().enabled);
         FreeLookCam.only.transform.eulerAngles = new Vector3(0, 90, 0);
         Input("stick 0 1");
         Frames(30);
