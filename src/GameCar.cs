@@ -447,10 +447,12 @@ namespace MyCode
         public float BuffTime = 0;
 
         /// <summary>
-        /// Unseats every occupant so that no player keeps a door reference to a destroyed car.
+        /// Unseats every occupant so that no player keeps a door reference to a destroyed car, and
+        /// removes the unparented interpolation marker.
         /// </summary>
         void OnDestroy()
         {
+            if (lerptraget != null) Destroy(lerptraget);
             foreach (var item in doorsDic)
             {
                 if (item.Value.SitePlayer != null)

@@ -46,15 +46,16 @@ namespace MyCode
         {
             get
             {
-                if (lockicon) return true;
+                if (lockicon && showLockIcon) return true;
                 else return false;
             }
             set
             {
+                showLockIcon = value;
                 if (value)
                 {
-                    // The icon is created once and reused. Setting false only hides it, so
-                    // EnableLockIcon stays true afterwards.
+                    // The icon is created once and reused. Setting false hides it until the next
+                    // true.
                     if (lockicon == null)
                     {
                         lockicon = Instantiate(Resources.Load<GameObject>("LockIcon"), transform).GetComponent<LockIcon>();
@@ -83,6 +84,7 @@ namespace MyCode
         public Vector3 LockIconOffset;
         public RectTransform LockIconpos;
          LockIcon lockicon;
+        bool showLockIcon;
         private void Awake()
         {
             headtextpos = gameObject.GetComponent<RectTransform>();

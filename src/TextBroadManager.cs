@@ -27,6 +27,10 @@ namespace MyCode
             // Mirrors errors and exceptions from the Unity log onto the board, in red.
             Application.logMessageReceived += ReciveDebugLog;
         }
+        private void OnDestroy()
+        {
+            Application.logMessageReceived -= ReciveDebugLog;
+        }
         public void ReciveDebugLog(string logString, string stackTrace, LogType type)
         {
             if (stackTrace.Contains("Newtonsoft.Json")) return;
