@@ -584,8 +584,9 @@ namespace MyCode
 
             if (Hold)
             {
-                // Bit 7 marks an instant apply: both ends get the same value, so no easing.
-                if (Tool.GetBit(stats.Stats, 7) || blockLengthTime == 0) 
+                // EnterBlock makes the block zero-length for an instant apply (bit 7) or a reload
+                // change: both ends get the same value, so no easing.
+                if (blockLengthTime == 0) 
                 {
                     // Delta is projected on the body axes to get forward and side amounts for the
                     // blend tree.
@@ -594,15 +595,14 @@ namespace MyCode
                 }
                 else
                 {
-                    // Dividing by blockLengthTime gives speed; a zero-length block takes the
-                    // instant branch above.
+                    // Dividing by blockLengthTime gives speed.
                     endmovevh.y = 20 * Vector3.Dot(transform.forward, endinfo.pos - startinfo.pos) / blockLengthTime / inputmovespeed;
                     endmovevh.x = 20 * Vector3.Dot(transform.right, endinfo.pos - startinfo.pos) / blockLengthTime / inputmovespeed;
                 }
             }
             else
             {
-                if (Tool.GetBit(stats.Stats, 7) || blockLengthTime == 0)
+                if (blockLengthTime == 0)
                 {
                     endmovevh.y = startmovevh.y = 0;
                     return;
