@@ -90,7 +90,7 @@ namespace Example
                 var zone = trigger.gameObject.AddComponent<CapsuleCollider>();
                 zone.isTrigger = true;
                 zone.radius = 1.5f;
-                if (i == 2) continue;
+                if (i == stage.loclStckPos.Length) continue;
                 stage.loclStckPos[i] = Make<Transform>("Slot" + i, stage.transform);
                 stage.loclStckPos[i].position = At(4 * i, 12);
             }
