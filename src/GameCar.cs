@@ -370,7 +370,7 @@ namespace MyCode
             float timesub= BuffTime- MaxShockWindow;
             if (timesub >= 0)
             {
-                 scalblock= (0.1f / (0.1f + timesub)); ;
+                 scalblock= (0.1f / (0.1f + timesub));
             }else if (timesub < 0)
             {
                 scalblock = 1;
@@ -641,7 +641,7 @@ namespace MyCode
                         if (thisNetShock> MaxShockWindow)
                         {
                             MaxShockWindow = thisNetShock;
-                            if (MaxShockWindow > 0.5f) MaxShockWindow = 0.5f;
+                            if (MaxShockWindow > CrazySpeedLimit) MaxShockWindow = CrazySpeedLimit;
                         }
                     }
 

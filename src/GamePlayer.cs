@@ -197,8 +197,7 @@ namespace MyCode
                     return;
                 }
                 matid = value;
-                Material mm = ResqManager.only.MatList[(int)value];
-                Mat = mm;
+                Mat = ResqManager.only.MatList[(int)value];
             }
         }
         /// <summary>

@@ -69,7 +69,7 @@ namespace MyCode
         {
             // Example: money 150 with pending changes +20 and -5 renders as " +20 -5 $150".
             // Changes are listed oldest first, ahead of the total.
-            string re = Tool.TextSetColor("green",Tool.TextSetSize(64,"$") + Tool.TextSetSize((uint)64-2,moneyCount.ToString()));
+            string re = Tool.TextSetColor("green",Tool.TextSetSize(64,"$") + Tool.TextSetSize(64-2,moneyCount.ToString()));
             string s = null;
             foreach (var item in queue)
             {

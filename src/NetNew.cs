@@ -633,13 +633,11 @@ namespace MyCode
                     byte[] send;
                     if (rpcitem.xieyi == 2)
                     {
-                        var _temp = (PlayerUpdate)rpcitem.rpcobject;
-                        send = Tool.WarpKind(rpcitem.subxieyi, Utf8Json.JsonSerializer.Serialize<PlayerUpdate>(_temp));
+                        send = Tool.WarpKind(rpcitem.subxieyi, Utf8Json.JsonSerializer.Serialize((PlayerUpdate)rpcitem.rpcobject));
                     }
                     else if (rpcitem.xieyi == 7)
                     {
-                        var item = (CarUpdate)rpcitem.rpcobject;
-                        send = Tool.WarpKind(rpcitem.subxieyi, Utf8Json.JsonSerializer.Serialize<CarUpdate>(item));
+                        send = Tool.WarpKind(rpcitem.subxieyi, Utf8Json.JsonSerializer.Serialize((CarUpdate)rpcitem.rpcobject));
                     }
                     else send = Tool.WarpKind(rpcitem.xieyi, Utf8Json.JsonSerializer.Serialize<object>(rpcitem.rpcobject));
 
