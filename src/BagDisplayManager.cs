@@ -86,11 +86,11 @@ namespace MyCode {
             if (list != null) {
                 for (int i = 0; i < list.Count; i++) {
                     // Item i goes to row i/2, even indices in the left slot and odd in the right.
-                    int LineCount = Mathf.FloorToInt(i / 2f);
+                    int lineIndex = Mathf.FloorToInt(i / 2f);
                     if (i % 2 == 0)
-                        AllLineList[LineCount].itemUI0.CurrentItem = list[i];
+                        AllLineList[lineIndex].itemUI0.CurrentItem = list[i];
                     else
-                        AllLineList[LineCount].itemUI1.CurrentItem = list[i];
+                        AllLineList[lineIndex].itemUI1.CurrentItem = list[i];
                 }
             }
         }

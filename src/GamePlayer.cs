@@ -522,20 +522,20 @@ namespace MyCode
         }
         public PlayerUpdate GetStatsPkg()
         {
-            byte delta;
+            byte siteid;
             uint carid;
             if (CurrentDoor != null)
             {
                 carid = CurrentDoor.CarMain.CarID;
-                delta = CurrentDoor.doorid;
+                siteid = CurrentDoor.doorid;
             }
             else
             {
                 // 255 and 999 mean no seat and no car.
-                delta = 255;
+                siteid = 255;
                 carid = 999;
             }
-            return new PlayerUpdate(Timetag, NetNew.gid, SkinID, MatID, WeaponId, StatsCol.Getbyte(), HitAimLocalPos, transform.position, transform.eulerAngles, carid, delta);
+            return new PlayerUpdate(Timetag, NetNew.gid, SkinID, MatID, WeaponId, StatsCol.Getbyte(), HitAimLocalPos, transform.position, transform.eulerAngles, carid, siteid);
 
 
         }

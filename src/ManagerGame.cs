@@ -282,10 +282,10 @@ namespace MyCode
 							case (ushort)RpcSendBase.CarSub.CarRadio:
 								CarRadio thisCarRadio = (CarRadio)sr.rpcobject;
 								Debug.Log("recive radio:"+System.Text.Encoding.UTF8.GetString(JsonSerializer.Serialize(thisCarRadio)));
-								GameCar thisCarUpdate2;
-								if (CarList.TryGetValue(thisCarRadio.carid, out thisCarUpdate2))
+								GameCar radioGamecar;
+								if (CarList.TryGetValue(thisCarRadio.carid, out radioGamecar))
 								{
-									thisCarUpdate2.OnRecive(sr);
+									radioGamecar.OnRecive(sr);
 								}							
 								else
 									Debug.LogError("CarRadio:Noexist CarID.");

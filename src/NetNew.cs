@@ -348,8 +348,8 @@ namespace MyCode
 
                                 case 1:
                                     {
-                                        var str = Utf8Json.JsonSerializer.Deserialize<PlayerUpdate>(rpc);
-                                        reciveitem = new SysRpc(false, xieyi, str);
+                                        var playerUpdate = Utf8Json.JsonSerializer.Deserialize<PlayerUpdate>(rpc);
+                                        reciveitem = new SysRpc(false, xieyi, playerUpdate);
                                         break;
                                     }
 

@@ -26,9 +26,9 @@ namespace MyCode {
 #if UNITY_EDITOR
         [Button("UpdateMV")]
         public void UpdateMVDANCEs() {
-            Dancer[] b = gameObject.GetComponentsInChildren<Dancer>();
+            Dancer[] dancers = gameObject.GetComponentsInChildren<Dancer>();
             AllTrigerArray = gameObject.GetComponentsInChildren<choosetriger>();
-            foreach (var item in b) {
+            foreach (var item in dancers) {
                 try {
                     AllDancer.Add(item.DancerID, item);
                 }
@@ -54,9 +54,9 @@ namespace MyCode {
 
         private void Awake() {
             only = this;
-            Dancer[] b = gameObject.GetComponentsInChildren<Dancer>();
+            Dancer[] dancers = gameObject.GetComponentsInChildren<Dancer>();
             AllTrigerArray = gameObject.GetComponentsInChildren<choosetriger>();
-            foreach (var item in b) {
+            foreach (var item in dancers) {
                 try {
                     AllDancer.Add(item.DancerID, item);
                 }
